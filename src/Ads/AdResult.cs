@@ -1,0 +1,11 @@
+namespace TORVEVIK.UnityToolkit.Ads
+{
+    public enum AdResult
+    {
+        Finished,
+        Skipped,
+        Failed
+    }
+
+    public delegate void AdCallback(AdResult result);
+}
