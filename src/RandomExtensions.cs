@@ -4,6 +4,7 @@
  */
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
@@ -41,12 +42,46 @@ namespace TORVEVIK.UnityToolkit
         }
 
         /// <summary>
+        /// Writes and reads System.Random's private fields, since the runtime does not mark it
+        /// serializable.
+        /// </summary>
+        private sealed class RandomSurrogate : ISerializationSurrogate
+        {
+            private static readonly FieldInfo[] fields = typeof(System.Random).GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
+
+            public static SurrogateSelector Selector()
+            {
+                var selector = new SurrogateSelector();
+                selector.AddSurrogate(typeof(System.Random), new StreamingContext(StreamingContextStates.All), new RandomSurrogate());
+                return selector;
+            }
+
+            public void GetObjectData(object obj, SerializationInfo info, StreamingContext context)
+            {
+                foreach (var field in fields)
+                {
+                    info.AddValue(field.Name, field.GetValue(obj));
+                }
+            }
+
+            public object SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector)
+            {
+                foreach (var field in fields)
+                {
+                    field.SetValue(obj, info.GetValue(field.Name, field.FieldType));
+                }
+                return obj;
+            }
+        }
+
+        /// <summary>
         /// Serializes the whole generator, so the restored copy continues the same sequence this
         /// one would have produced.
         /// </summary>
         public static RandomState Save(this System.Random random)
         {
             var fmt = new BinaryFormatter();
+            fmt.SurrogateSelector = RandomSurrogate.Selector();
             using(var ms = new MemoryStream())
             {
                 fmt.Serialize(ms, random);
@@ -58,6 +93,7 @@ namespace TORVEVIK.UnityToolkit
         {
             var fmt = new BinaryFormatter();
             fmt.Binder = new RandomOnlyBinder();
+            fmt.SurrogateSelector = RandomSurrogate.Selector();
             using(var ms = new MemoryStream(state.State))
             {
                 return (System.Random) fmt.Deserialize(ms);
