@@ -38,16 +38,16 @@ namespace TORVEVIK.UnityToolkit
         }
 
         /// <summary>
-        /// Raycasts the UI at Input.mousePosition and reports true if any hit carries a Button or a
+        /// Raycasts the UI at inputPos and reports true if any hit carries a Button or a
         /// UIInputBlocker; an EventSystem must be present.
         /// </summary>
         public static bool IsInputBlocked(Vector2 inputPos)
         {
             PointerEventData pointerData = new PointerEventData(UnityEngine.EventSystems.EventSystem.current);
-            pointerData.position = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
+            pointerData.position = inputPos;
 
             List<UnityEngine.EventSystems.RaycastResult> results = new List<UnityEngine.EventSystems.RaycastResult>();
-            UnityEngine.EventSystems.EventSystem.current.RaycastAll(pointerData, results); //Raycast the mouse position to see if we are over a UI element
+            UnityEngine.EventSystems.EventSystem.current.RaycastAll(pointerData, results); //Raycast the input position to see if we are over a UI element
 
             for (int i = 0; i < results.Count; i++)
             {
