@@ -26,7 +26,12 @@ namespace TORVEVIK.UnityToolkit.Tests
     {
         public DataTests()
         {
-            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "toolkit-tests-" + Guid.NewGuid());
+            string folder = Path.Combine(Path.GetTempPath(), "toolkit-tests");
+            if (Directory.Exists(folder))
+            {
+                Directory.Delete(folder, true);
+            }
+            Application.persistentDataPath = folder;
         }
 
         [Fact]

@@ -221,8 +221,11 @@ namespace TORVEVIK.UnityToolkit.Tests
         {
             var text = Make<TextWrapper>("Text", w => new GameObject("Label", typeof(Text)).transform.SetParent(w.transform));
             var counter = Make<FpsCounter>("Fps", f => f.targetText = text);
+            var visible = Make<FpsCounter>("Visible", f => f.startVisible = true);
             Host.Step(0.25f);
             Assert.False(counter.gameObject.activeSelf);
+            Assert.True(visible.gameObject.activeSelf);
+            visible.ToggleVisibility();
             counter.ToggleVisibility();
             Assert.True(counter.gameObject.activeSelf);
             Run(1);
