@@ -15,6 +15,7 @@ namespace TORVEVIK.UnityToolkit
         AudioSource currentMusicSource;
 
         IEnumerator crossFadeCoroutine;
+        AudioSource fadingOutSource;
 
         void Awake()
         {
@@ -67,12 +68,17 @@ namespace TORVEVIK.UnityToolkit
             {
                 StopCoroutine(crossFadeCoroutine);
                 crossFadeCoroutine = null;
+                if (fadingOutSource != null)
+                {
+                    fadingOutSource.Stop();
+                }
             }
         }
 
         public void CrossFadeMusic(AudioSource newSource, float duration)
         {
             StopCrossFade();
+            fadingOutSource = currentMusicSource;
             crossFadeCoroutine = CrossFadeCoroutine(currentMusicSource, newSource, duration);
             currentMusicSource = newSource;
             StartCoroutine(crossFadeCoroutine);
@@ -98,6 +104,10 @@ namespace TORVEVIK.UnityToolkit
                 }
                 yield return new WaitForEndOfFrame();
                 t += Time.deltaTime;
+            }
+            if (newSource)
+            {
+                newSource.volume = 1;
             }
             if (prevSource)
             {

@@ -50,7 +50,7 @@ namespace TORVEVIK.UnityToolkit
             FX fxInstance = PoolsManager.InstantiatePrefab(this, otherParent);
             fxInstance.gameObject.SetActive(true);
             fxInstance.PlayInternal();
-            if (otherParent != null)
+            if (spawnerObj != null)
             {
                 fxInstance.transform.position = spawnerObj.position;
                 fxInstance.transform.rotation = spawnerObj.rotation;

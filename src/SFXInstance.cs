@@ -12,7 +12,7 @@ namespace TORVEVIK.UnityToolkit
 
         public static readonly int[] majorScale = { 2, 2, 1, 2, 2, 2, 1 };
         public static readonly int[] majorScaleMirrored = { 2, 2, 1, 2, 2, 2, 1, -1, -2, -2, -2, -1, -2, -2 };
-        public static readonly int[] majorScaleLoop = { 2, 2, 1, 2, 2, 2, -13 };
+        public static readonly int[] majorScaleLoop = { 2, 2, 1, 2, 2, 2, -11 };
         public static readonly int[] test = { 2, 2, 1, -5, 0, 2, 2, 1, 2, -7 };
 
         void Awake()

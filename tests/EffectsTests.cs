@@ -72,6 +72,9 @@ namespace TORVEVIK.UnityToolkit.Tests
             FX.TryPlayInstance(null, spawner);
             FX.TryPlayInstance(fx, spawner);
             Assert.Equal(2, spawner.GetComponentsInChildren<FX>().Length);
+
+            fx.defaultSpawningCont = null;
+            Assert.Same(spawner, fx.PlayInstance(null, spawner).transform.parent);
         }
 
         [Fact]
@@ -116,6 +119,8 @@ namespace TORVEVIK.UnityToolkit.Tests
             Assert.Equal(System.Math.Pow(1.06, 5), instance.audioSource.pitch, 4);
             instance.RisingPitchShiftingScale(SFXInstance.majorScale, 8);
             Assert.Equal(System.Math.Pow(1.06, 14), instance.audioSource.pitch, 4);
+            instance.RisingPitchShiftingScale(SFXInstance.majorScaleLoop, 7);
+            Assert.Equal(1, instance.audioSource.pitch, 4);
 
             instance.autoDestroyOnEnd = true;
             instance.enabled = false;
@@ -173,8 +178,12 @@ namespace TORVEVIK.UnityToolkit.Tests
             Run(0.5f);
             Assert.False(first.isPlaying);
             Assert.True(second.isPlaying);
-            audio.StopCurrentMusic();
+
+            audio.CrossFadeMusic(first, 1);
+            Run(0.5f);
+            audio.PlayMusic(first);
             Assert.False(second.isPlaying);
+            Assert.Equal(1, first.volume);
         }
 
         [Fact]
@@ -185,8 +194,6 @@ namespace TORVEVIK.UnityToolkit.Tests
             var prefab = new GameObject("Popup", typeof(RectTransform), typeof(PooledObject));
             prefab.SetActive(false);
             var mover = prefab.AddComponent<UIMoveToTarget>();
-            mover.initialDelay = 0.5f;
-            Host.SetField(mover, "autoStart", false);
             Host.SetField(mover, "target", target);
             Host.SetField(mover, "animDuration", 1f);
             Host.SetField(mover, "xCurve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)));
@@ -194,7 +201,31 @@ namespace TORVEVIK.UnityToolkit.Tests
             Host.SetField(mover, "destroyOnEnd", true);
             MakePools(new GameObject("Container").transform, prefab.GetComponent<PooledObject>(), 0);
 
-            var popup = PoolsManager.InstantiatePrefab(prefab.GetComponent<RectTransform>(), null, startActive: true);
+            var path = new List<Vector2>();
+            RectTransform popup = null;
+            for (int run = 0; run < 2; ++run)
+            {
+                popup = PoolsManager.InstantiatePrefab(prefab.GetComponent<RectTransform>(), null, startActive: true);
+                popup.anchoredPosition = new Vector2(0, 0);
+                for (int frame = 0; frame < 7; ++frame)
+                {
+                    Host.Step(0.25f);
+                    path.Add(popup.anchoredPosition);
+                }
+                Assert.False(popup.GetComponent<PooledObject>().Used);
+            }
+            Assert.Equal(path.GetRange(0, 7), path.GetRange(7, 7));
+            Assert.Contains(new Vector2(50, 50), path);
+            Assert.Contains(new Vector2(100, 50), path);
+
+            mover = popup.GetComponent<UIMoveToTarget>();
+            mover.initialDelay = 0.5f;
+            Host.SetField(mover, "autoStart", false);
+            Assert.Same(popup, PoolsManager.InstantiatePrefab(prefab.GetComponent<RectTransform>(), null, startActive: true));
+            popup.anchoredPosition = new Vector2(0, 0);
+            Run(2);
+            Assert.Equal(new Vector2(0, 0), popup.anchoredPosition);
+            mover.StartMove();
             Run(0.5f);
             Assert.Equal(new Vector2(0, 0), popup.anchoredPosition);
             Host.Step(0.25f);

@@ -2,8 +2,8 @@
  * Slides a UI element from its current anchoredPosition to a target's local position over
  * animDuration seconds, shaping the x and y progress with separate curves, and when destroyOnEnd
  * is set hands the object back to the PoolsManager at the end. A run is a coroutine started from
- * Start when autoStart is set, from StartMove, or from OnEnable, so every pooled reuse that
- * reactivates the object runs the move again.
+ * StartMove or, when autoStart is set, from Start and then from OnEnable on each later activation,
+ * so every pooled reuse that reactivates the object runs the move again.
  */
 using System.Collections;
 using UnityEngine;
@@ -30,10 +30,13 @@ namespace TORVEVIK.UnityToolkit.UI
         [SerializeField]
         private bool destroyOnEnd;
 
+        private bool started;
+
         private void Start()
         {
             // Overwrites any serialized reference with the RectTransform on this same object.
             rectTransform = this.GetRequiredComponent<RectTransform>();
+            started = true;
             if (autoStart)
             {
                 StartMove();
@@ -88,7 +91,11 @@ namespace TORVEVIK.UnityToolkit.UI
 
         public void OnEnable()
         {
-            StartCoroutine(MoveAnim());
+            // The first activation is left to Start, which runs after it.
+            if (autoStart && started)
+            {
+                StartCoroutine(MoveAnim());
+            }
         }
 
         public void OnRelease()
