@@ -46,6 +46,11 @@ namespace UnityEngine
 
     public static class Debug
     {
+        /// <summary>
+        /// True in the editor and in development builds; a host sets it false for a release build.
+        /// </summary>
+        public static bool isDebugBuild { get; set; } = true;
+
         public static void Log(object message, Object context = null)
         {
             Write(LogType.Log, message);

@@ -54,7 +54,7 @@ namespace UnityEngine.Monetization
 
         public static void Initialize(string gameId, bool testMode)
         {
-            Debug.Log("Monetization initialized: " + gameId);
+            Debug.Log("Monetization initialized: " + gameId + ", test mode " + testMode);
             isInitialized = true;
         }
 
@@ -63,9 +63,12 @@ namespace UnityEngine.Monetization
             return isInitialized;
         }
 
+        /// <summary>
+        /// Null until the service is initialized, as no content is available before then.
+        /// </summary>
         public static ShowAdPlacementContent GetPlacementContent(string placementId)
         {
-            return new ShowAdPlacementContent(placementId);
+            return isInitialized ? new ShowAdPlacementContent(placementId) : null;
         }
     }
 }

@@ -118,12 +118,28 @@ namespace TORVEVIK.UnityToolkit.Tests
         }
 
         [Fact]
+        public void UnityAdsUseTheIosGameIdOnIosAndServeRealAdsInAReleaseBuild()
+        {
+            Application.platform = RuntimePlatform.IPhonePlayer;
+            Debug.isDebugBuild = false;
+            Make<UnityMonetV3AdsProvider>("Provider", p =>
+            {
+                p.androidGameId = "1234";
+                p.iosGameId = "5678";
+            });
+            Assert.True(Logged("Log: Monetization initialized: 5678, test mode False"));
+        }
+
+        [Fact]
         public void UnityAdsWithoutGameIdAreNotReadyAndTheBannerWaitGivesUp()
         {
             var ads = MakeAds(Make<UnityMonetV3AdsProvider>("Provider"));
             Assert.False(Monetization.isInitialized);
             ads.ShowVideoAd(results.Add);
             Assert.Equal(new[] { AdResult.Failed }, results.ToArray());
+            ads.ShowRewardedAd(results.Add);
+            Host.Step(0.25f);
+            Assert.Equal(new[] { AdResult.Failed, AdResult.Failed }, results.ToArray());
 
             ads.ShowBanner();
             Run(5);

@@ -22,6 +22,7 @@ namespace TORVEVIK.UnityToolkit.Tests
             Host.Reset();
             Application.isEditor = false;
             Application.platform = RuntimePlatform.LinuxPlayer;
+            Debug.isDebugBuild = true;
             Application.logMessageReceived += OnLog;
         }
 

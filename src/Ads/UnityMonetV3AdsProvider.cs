@@ -28,10 +28,11 @@ namespace TORVEVIK.UnityToolkit.Ads
             if (Monetization.isSupported)
             {
                 bool init = false;
-                if (!string.IsNullOrEmpty(androidGameId))
+                string gameId = Application.platform == RuntimePlatform.IPhonePlayer ? iosGameId : androidGameId;
+                if (!string.IsNullOrEmpty(gameId))
                 {
-                    Monetization.Initialize(androidGameId, true);
-                    Advertisement.Initialize(androidGameId, false);
+                    Monetization.Initialize(gameId, Debug.isDebugBuild);
+                    Advertisement.Initialize(gameId, false);
                     init = true;
                 }
 
@@ -116,6 +117,11 @@ namespace TORVEVIK.UnityToolkit.Ads
             ShowAdCallbacks finishCallbacks = new ShowAdCallbacks();
             finishCallbacks.finishCallback = finishCallback;
             var placement = Monetization.GetPlacementContent(placementId) as ShowAdPlacementContent;
+            if (placement == null)
+            {
+                finishCallback(ShowResult.Failed);
+                return;
+            }
             placement.Show(finishCallbacks);
         }
 
