@@ -36,9 +36,9 @@ namespace TORVEVIK.UnityToolkit
 
         public static float GetCamZForFrustumWidthAtZ(Camera cam, float z, float width)
         {
-            float neededFrumHeight = (width / (cam.aspect * 2 * Mathf.Tan(cam.fieldOfView / 2 * Mathf.Deg2Rad)));
-            float distance = (z - neededFrumHeight);
-            return distance;
+            float neededDistance = (width / (cam.aspect * 2 * Mathf.Tan(cam.fieldOfView / 2 * Mathf.Deg2Rad)));
+            float camZ = (z - neededDistance);
+            return camZ;
         }
     }
 }
