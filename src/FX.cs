@@ -74,10 +74,10 @@ namespace TORVEVIK.UnityToolkit
             }
             if (!string.IsNullOrEmpty(cameraTrigger))
             {
-                FXCamAnimator animator = Camera.main.GetComponent<FXCamAnimator>();
-                if (animator)
+                FXCamAnimator camAnimator = Camera.main.GetComponent<FXCamAnimator>();
+                if (camAnimator)
                 {
-                    animator.Trigger(cameraTrigger);
+                    camAnimator.Trigger(cameraTrigger);
                 }
             }
         }

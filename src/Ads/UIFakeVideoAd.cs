@@ -58,8 +58,8 @@ namespace TORVEVIK.UnityToolkit.Ads
 
         public void Update()
         {
-            float duration = (Time.unscaledTime - startTime);
-            float value = duration / this.duration;
+            float elapsed = (Time.unscaledTime - startTime);
+            float value = elapsed / duration;
             if (gaugeImage)
             {
                 gaugeImage.fillAmount = value;
