@@ -257,7 +257,7 @@ namespace TORVEVIK.UnityToolkit.Pooling
             return pool;
         }
 
-        private Pool GetPoolId(int poolId)
+        private Pool GetPoolFromId(int poolId)
         {
             pools.TryGetValue(poolId, out var pool);
             return pool;
@@ -330,7 +330,7 @@ namespace TORVEVIK.UnityToolkit.Pooling
             // freeObjects a second time.
             if (pooledObject.Used)
             {
-                var pool = GetPoolId(pooledObject.PoolId);
+                var pool = GetPoolFromId(pooledObject.PoolId);
                 if (pool != null)
                 {
                     bool isUsed = pool.usedObjets.Contains(pooledObject);
