@@ -47,11 +47,9 @@ namespace TORVEVIK.UnityToolkit
         public void RisingPitchShiftingScale(int[] scale, int count)
         {
             int totalShift = 0;
-            int i = 0;
-            for (int j = 0; j < count; ++j)
+            for (int i = 0; i < count; ++i)
             {
                 totalShift += scale[i % scale.Length];
-                ++i;
             }
             RisingPitchShiftingSemiTone(totalShift);
         }

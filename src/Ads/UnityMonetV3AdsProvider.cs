@@ -167,7 +167,6 @@ namespace TORVEVIK.UnityToolkit.Ads
         
         IEnumerator ShowBannerWhenReady()
         {
-            float startTime = Time.time;
             float maxEndTime = Time.time + 10;
             Debug.Log("[Banner]ShowBannerWhenReady start");
             while (!Advertisement.IsReady(bannerPlacementId))
